@@ -35,7 +35,7 @@ namespace PhoneApp1
     /// Each getter returns a stored value or, when the key is missing, saves the default and
     /// returns it, so the first read sets up the setting.
     /// </summary>
-    public static class SettingsWrapper
+    public static partial class SettingsWrapper
     {
 
         public static ColorPair ForegroundColor
@@ -97,10 +97,8 @@ namespace PhoneApp1
                 }
                 else
                 {
-                    // The path saved differs from the path returned on this first read, so the
-                    // first and later reads can disagree.
                     IoSHelper.SaverSettings("EventImgUri", new Uri("/Assets/Graphics/Calendar.png", UriKind.Relative));
-                    return new Uri("/Assets/Powiadomienia/Calendar.png", UriKind.Relative);
+                    return new Uri("/Assets/Graphics/Calendar.png", UriKind.Relative);
                 }
             }
 
@@ -214,57 +212,6 @@ namespace PhoneApp1
             }
         }
 
-        /// <summary>
-        /// Default song used when none was picked; a library song is matched by these strings.
-        /// </summary>
-        public static EncapsSong SongChosen
-        {
-            get
-            {
-                if (IoSHelper.SaverKeyPresent("SongChosen"))
-                {
-                    return (EncapsSong)IoSHelper.LoaderSettings("SongChosen");
-                }
-                else
-                {
-                    EncapsSong returnSong = new EncapsSong()
-                    {
-                        Album = "The Essential Yes and Keys",
-                        Artist = "Yes and Keys",
-                        Name = "Dramatic Story (I)"
-                    };
-                    IoSHelper.SaverSettings("SongChosen", returnSong);
-                    return returnSong;
-                }
-            }
-
-            set
-            {
-                IoSHelper.SaverSettings("SongChosen", value);
-            }
-        }
-
-        public static string SongPath
-        {
-            get
-            {
-                if (IoSHelper.SaverKeyPresent("SongPath"))
-                {
-                    return (string)IoSHelper.LoaderSettings("SongPath");
-                }
-                else
-                {
-                    IoSHelper.SaverSettings("SongPath", "beep.wav");
-                    return "beep.wav";
-                }
-            }
-
-            set
-            {
-                IoSHelper.SaverSettings("SongPath", value);
-            }
-        }
-
         public static String ChosenMessage
         {
             get
@@ -284,27 +231,6 @@ namespace PhoneApp1
             set
             {
                 IoSHelper.SaverSettings("ChosenMessage", value);
-            }
-        }
-
-        public static RunningType RunType
-        {
-            get
-            {
-                if (IoSHelper.SaverKeyPresent("RunType"))
-                {
-                    return (RunningType)IoSHelper.LoaderSettings("RunType");
-                }
-                else
-                {
-                    IoSHelper.SaverSettings("RunType", RunningType.Offline);
-                    return RunningType.Offline;
-                }
-            }
-
-            set
-            {
-                IoSHelper.SaverSettings("RunType", value);
             }
         }
 

@@ -10,7 +10,7 @@ namespace PhoneApp1
     /// property type, so a key must only ever hold that type. Renaming a key makes saved values
     /// fall back to defaults.
     /// </summary>
-    public static class SettingsWrapper
+    public static partial class SettingsWrapper
     {
         static IsolatedStorageSettings isoSettings = IsolatedStorageSettings.ApplicationSettings;
         public static int FallAsleepDuration
