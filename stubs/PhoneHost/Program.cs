@@ -17,9 +17,9 @@ while (!phone.Closed && (input = Console.ReadLine()) != null)
     var words = input.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     if (words.Length == 0)
         continue;
-    int? item = words.Length > 2 ? int.Parse(words[2]) : null;
     try
     {
+        int? item = words.Length > 2 && (words[0] == "tap" || words[0] == "hold") ? int.Parse(words[2]) : null;
         switch (words[0])
         {
             case "tap": phone.Tap(words[1], item); break;

@@ -125,9 +125,15 @@ namespace PhoneStandIn
             return found as T ?? throw new ArgumentException("No " + typeof(T).Name + " named " + name + (item == null ? "" : " in list item " + item) + " on " + Page?.GetType().Name + ".");
         }
 
+        /// <summary>
+        /// A tap at the centre of the named element: inside a Grid, whose children overlap, it lands
+        /// on the topmost visible child.
+        /// </summary>
         public void Tap(string name, int? item = null)
         {
             var element = Find<UIElement>(name, item);
+            while (element is Grid grid && grid.Children.LastOrDefault(c => c.Visibility == Visibility.Visible) is UIElement top)
+                element = top;
             Do(() => element.Touch(false));
         }
 
