@@ -379,9 +379,8 @@ namespace PhoneApp1
                   break;
                 case RunningType.Online:
 
-                    // In online mode, no system alarm is scheduled. Time and FallAsleepTime are
-                    // swapped relative to the offline branch, and the screen is kept on.
-                    SettingsWrapper.AlarmType = (typ == GenType.Future) ? new SetAlarmType() { Time = dTime, Type = typ, FallAsleepTime = Microsoft.Phone.Controls.Primitives.SelectionResult.DTime } : (new SetAlarmType() { Time = dTime, Type = typ });
+                    // In online mode, no system alarm is scheduled, and the screen is kept on.
+                    SettingsWrapper.AlarmType = (typ == GenType.Future) ? new SetAlarmType() { Time = Microsoft.Phone.Controls.Primitives.SelectionResult.DTime, Type = typ, FallAsleepTime = dTime } : (new SetAlarmType() { Time = dTime, Type = typ });
                     PhoneApplicationService.Current.ApplicationIdleDetectionMode = IdleDetectionMode.Disabled;
                   
                     break;

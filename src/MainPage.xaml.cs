@@ -76,9 +76,10 @@ namespace PhoneApp1
             else  
                 if (SettingsWrapper.AlarmType != null && SettingsWrapper.AlarmType.Type == GenType.Now && this.alarms.Count == 0)
             {
-                // tim is only created in OnNavigatedTo when idle detection is disabled; this
-                // branch assumes that path already ran.
-                this.tim.Dispose();
+                if (this.tim != null)
+                {
+                    tim.Dispose();
+                }
                 this.hideworkLock.Begin();
                 this.imagerurnOut.Begin();
                 this.imagebatteryIn.Begin();
