@@ -12,9 +12,7 @@ namespace System.Windows
 
     public class DependencyPropertyChangedEventArgs : EventArgs
     {
-        public object OldValue { get; internal set; }
         public object NewValue { get; internal set; }
-        public DependencyProperty Property { get; internal set; }
     }
 
     public class PropertyMetadata
@@ -62,18 +60,13 @@ namespace System.Windows
             object old = GetValue(dp);
             values[dp] = value;
             if (dp.Metadata.Callback != null && !Equals(old, value))
-                dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs { OldValue = old, NewValue = value, Property = dp });
+                dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs { NewValue = value });
         }
     }
 
     public enum Visibility { Visible, Collapsed }
 
-    public class RoutedEventArgs : EventArgs
-    {
-        public object OriginalSource { get; internal set; }
-    }
-
-    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+    public class RoutedEventArgs : EventArgs { }
 
     public class ResourceDictionary : Dictionary<object, object>
     {
@@ -104,15 +97,12 @@ namespace System.Windows
             Resources["PhoneAccentColor"] = accent;
             Resources["PhoneAccentBrush"] = new Media.SolidColorBrush(accent);
             Resources["PhoneForegroundBrush"] = new Media.SolidColorBrush(Media.Colors.White);
-            Resources["PhoneBackgroundBrush"] = new Media.SolidColorBrush(Media.Colors.Black);
             Resources["PhoneChromeBrush"] = new Media.SolidColorBrush(Media.Color.FromArgb(255, 0x1F, 0x1F, 0x1F));
             Resources["PhoneFontFamilyNormal"] = "Segoe WP";
-            Resources["PhoneFontFamilySemiLight"] = "Segoe WP SemiLight";
             Resources["PhoneFontSizeNormal"] = 20.0;
-            Resources["PhoneFontSizeMedium"] = 22.667;
             Resources["PhoneFontSizeLarge"] = 32.0;
             Resources["PhoneFontSizeExtraLarge"] = 42.667;
-            foreach (var style in new[] { "PhoneTextNormalStyle", "PhoneTextTitle1Style", "PhoneTextTitle2Style", "PhoneTextLargeStyle", "PhoneTextSubtleStyle" })
+            foreach (var style in new[] { "PhoneTextNormalStyle", "PhoneTextTitle2Style", "PhoneTextLargeStyle", "PhoneTextSubtleStyle" })
                 Resources[style] = style;
         }
     }
@@ -130,10 +120,8 @@ namespace System.Windows
         public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
         {
             ExceptionObject = ex;
-            Handled = handled;
         }
-        public Exception ExceptionObject { get; set; }
-        public bool Handled { get; set; }
+        public Exception ExceptionObject { get; }
     }
 
     public class Application
@@ -167,11 +155,6 @@ namespace System.Windows
     /// <summary>The host shows the text and answers OK.</summary>
     public static class MessageBox
     {
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return Show(messageBoxText, string.Empty, MessageBoxButton.OK);
-        }
-
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
             Device.Report("message box: " + messageBoxText + " | " + caption.Replace("\r\n", " "));
@@ -225,11 +208,6 @@ namespace System.Windows.Threading
                 queue.Enqueue(a);
                 LastWork = DateTime.Now;
             }
-        }
-
-        public bool CheckAccess()
-        {
-            return SynchronizationContext.Current is DispatcherSynchronizationContext;
         }
 
         internal static void Run(Action a)

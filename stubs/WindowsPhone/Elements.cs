@@ -47,24 +47,26 @@ namespace System.Windows
         {
             foreach (var item in SelfAndAncestors().OfType<ListBoxItem>())
                 item.Owner?.Select(item);
-            var started = new ManipulationStartedEventArgs { OriginalSource = this };
+            var started = new ManipulationStartedEventArgs();
             foreach (var e in SelfAndAncestors().ToList())
                 e.ManipulationStarted?.Invoke(e, started);
-            var args = new GestureEventArgs { OriginalSource = this };
+            var args = new GestureEventArgs();
             foreach (var e in SelfAndAncestors().ToList())
             {
-                if (args.Handled)
-                    break;
-                if (!hold)
-                    e.OnTapped();
-                (hold ? e.Hold : e.Tap)?.Invoke(e, args);
-                e.GestureListener?.Raise(e, hold);
+                if (hold)
+                {
+                    e.Hold?.Invoke(e, args);
+                    continue;
+                }
+                e.OnTapped();
+                e.Tap?.Invoke(e, args);
+                e.GestureListener?.RaiseTap(e);
             }
         }
 
         internal void RaiseManipulationCompleted()
         {
-            var args = new ManipulationCompletedEventArgs { OriginalSource = this };
+            var args = new ManipulationCompletedEventArgs();
             foreach (var e in SelfAndAncestors().ToList())
                 e.ManipulationCompleted?.Invoke(e, args);
         }
@@ -82,7 +84,6 @@ namespace System.Windows
 
         public string Name { get; set; }
         public double Width { get; set; } = double.NaN;
-        public double Height { get; set; } = double.NaN;
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
 
         public DependencyObject Parent
@@ -165,20 +166,11 @@ namespace System.Windows
 
 namespace System.Windows.Input
 {
-    public class GestureEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public class GestureEventArgs : RoutedEventArgs { }
 
-    public class ManipulationStartedEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public class ManipulationStartedEventArgs : RoutedEventArgs { }
 
-    public class ManipulationCompletedEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public class ManipulationCompletedEventArgs : RoutedEventArgs { }
 }
 
 namespace System.Windows.Controls
@@ -233,12 +225,7 @@ namespace System.Windows.Controls
 
     public class Grid : Panel { }
 
-    public enum Orientation { Vertical, Horizontal }
-
-    public class StackPanel : Panel
-    {
-        public Orientation Orientation { get; set; }
-    }
+    public class StackPanel : Panel { }
 
     [ContentProperty("Child")]
     public class Border : FrameworkElement
@@ -349,20 +336,15 @@ namespace System.Windows.Controls
         internal override IEnumerable<UIElement> VisualChildren { get { return new UIElement[] { bar, Presenter }; } }
     }
 
-    public class ProgressBar : Control
-    {
-        public bool IsIndeterminate { get; set; }
-    }
+    public class ProgressBar : Control { }
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems)
+        public SelectionChangedEventArgs(IList addedItems)
         {
-            RemovedItems = removedItems;
             AddedItems = addedItems;
         }
         public IList AddedItems { get; }
-        public IList RemovedItems { get; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -491,16 +473,9 @@ namespace System.Windows.Controls.Primitives
         public double Minimum { get; set; }
         public double Maximum { get; set; } = 1.0;
         public double Value { get; set; }
-        public double SmallChange { get; set; }
-        public double LargeChange { get; set; }
     }
 
-    [ContentProperty("Child")]
-    public class Popup : FrameworkElement
-    {
-        public UIElement Child { get; set; }
-        public bool IsOpen { get; set; }
-    }
+    public class Popup : FrameworkElement { }
 }
 
 namespace System.Windows.Controls
@@ -512,5 +487,4 @@ namespace System.Windows.Shapes
 {
     public class Ellipse : FrameworkElement { }
     public class Polygon : FrameworkElement { }
-    public class Rectangle : FrameworkElement { }
 }

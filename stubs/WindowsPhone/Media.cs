@@ -55,7 +55,6 @@ namespace System.Windows.Media
 
     public class TranslateTransform : Transform
     {
-        public double X { get; set; }
         public double Y { get; set; }
     }
 
@@ -87,20 +86,10 @@ namespace System.Windows.Media
 
 namespace System.Windows.Media.Animation
 {
-    public struct Duration
-    {
-        public Duration(TimeSpan timeSpan)
-        {
-            TimeSpan = timeSpan;
-        }
-        public TimeSpan TimeSpan { get; }
-    }
-
     public abstract class Timeline : DependencyObject
     {
         internal string TargetName;
         internal string TargetProperty;
-        public Duration Duration { get; set; }
         public bool AutoReverse { get; set; }
         public event EventHandler Completed;
 
@@ -147,8 +136,6 @@ namespace System.Windows.Media.Animation
             }
             Dispatcher.BeginInvoke(RaiseCompleted);
         }
-
-        public void Stop() { }
     }
 
     public class DoubleAnimation : Timeline
@@ -160,9 +147,8 @@ namespace System.Windows.Media.Animation
 
     public class ColorAnimation : Timeline
     {
-        public Color? From { get; set; }
         public Color? To { get; set; }
-        internal override object EndValue { get { return AutoReverse ? From : To; } }
+        internal override object EndValue { get { return AutoReverse ? null : To; } }
     }
 
     public class DiscreteObjectKeyFrame : DependencyObject

@@ -63,7 +63,6 @@ namespace System.Windows.Navigation
         }
 
         public bool CanGoBack { get { return frame.CanGoBack; } }
-        public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
 
         public bool Navigate(Uri source)
         {
@@ -84,10 +83,7 @@ namespace System.Windows.Navigation
 
 namespace Microsoft.Phone.Controls
 {
-    public class ObscuredEventArgs : EventArgs
-    {
-        public bool IsLocked { get; internal set; }
-    }
+    public class ObscuredEventArgs : EventArgs { }
 
     /// <summary>
     /// Navigates by XAML path and query string, through the dispatcher; the page type is that
@@ -112,7 +108,6 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<ObscuredEventArgs> Obscured;
 
         public bool CanGoBack { get { return back.Count > 0; } }
-        public IEnumerable<JournalEntry> BackStack { get { return back; } }
 
         public bool Navigate(Uri source)
         {
@@ -200,7 +195,7 @@ namespace Microsoft.Phone.Controls
 
         internal void RaiseObscured()
         {
-            Obscured?.Invoke(this, new ObscuredEventArgs { IsLocked = true });
+            Obscured?.Invoke(this, new ObscuredEventArgs());
         }
     }
 
@@ -237,10 +232,7 @@ namespace Microsoft.Phone.Shell
     public enum IdleDetectionMode { Enabled, Disabled }
 
     public class LaunchingEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs
-    {
-        public bool IsApplicationInstancePreserved { get; internal set; }
-    }
+    public class ActivatedEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
 
@@ -265,7 +257,7 @@ namespace Microsoft.Phone.Shell
         void IApplicationService.StopService() { }
 
         internal void RaiseLaunching() { Launching?.Invoke(this, new LaunchingEventArgs()); }
-        internal void RaiseActivated() { Activated?.Invoke(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
+        internal void RaiseActivated() { Activated?.Invoke(this, new ActivatedEventArgs()); }
         internal void RaiseDeactivated() { Deactivated?.Invoke(this, new DeactivatedEventArgs()); }
         internal void RaiseClosing() { Closing?.Invoke(this, new ClosingEventArgs()); }
     }
@@ -281,14 +273,12 @@ namespace Microsoft.Phone.Scheduler
         }
         public string Name { get; }
         public DateTime BeginTime { get; set; }
-        public bool IsScheduled { get; internal set; }
     }
 
     public abstract class ScheduledNotification : ScheduledAction
     {
         protected ScheduledNotification(string name) : base(name) { }
         public string Title { get; set; }
-        public string Content { get; set; }
     }
 
     public sealed class Alarm : ScheduledNotification
@@ -300,7 +290,6 @@ namespace Microsoft.Phone.Scheduler
     public sealed class Reminder : ScheduledNotification
     {
         public Reminder(string name) : base(name) { }
-        public Uri NavigationUri { get; set; }
     }
 
     /// <summary>The phone's scheduler, kept by the host for its run.</summary>
@@ -316,7 +305,6 @@ namespace Microsoft.Phone.Scheduler
                     throw new InvalidOperationException("BNS Error: The action's BeginTime is in the past.");
                 if (Actions.Any(a => a.Name == action.Name))
                     throw new InvalidOperationException("An action named " + action.Name + " is already scheduled.");
-                action.IsScheduled = true;
                 Actions.Add(action);
             }
         }
@@ -333,7 +321,6 @@ namespace Microsoft.Phone.Scheduler
             {
                 var action = Actions.FirstOrDefault(a => a.Name == name)
                     ?? throw new InvalidOperationException("No action named " + name + " is scheduled.");
-                action.IsScheduled = false;
                 Actions.Remove(action);
             }
         }
@@ -348,10 +335,7 @@ namespace Microsoft.Phone.Scheduler
 
 namespace Microsoft.Phone.Tasks
 {
-    public sealed class WebBrowserTask
-    {
-        public Uri Uri { get; set; }
-    }
+    public sealed class WebBrowserTask { }
 }
 
 namespace Microsoft.Devices
@@ -366,7 +350,6 @@ namespace Microsoft.Devices
             Device.Report("vibrate " + duration.TotalMilliseconds + " ms");
         }
 
-        public void Stop() { }
     }
 }
 
@@ -406,8 +389,6 @@ namespace System.IO.IsolatedStorage
             set { lock (values) values[key] = value; }
         }
 
-        public int Count { get { lock (values) return values.Count; } }
-
         public bool Contains(string key)
         {
             lock (values)
@@ -418,12 +399,6 @@ namespace System.IO.IsolatedStorage
         {
             lock (values)
                 values.Add(key, value);
-        }
-
-        public bool Remove(string key)
-        {
-            lock (values)
-                return values.Remove(key);
         }
 
         /// <summary>Each value is written with its type, so the app's own types read back as themselves.</summary>

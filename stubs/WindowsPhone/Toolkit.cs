@@ -11,31 +11,20 @@ namespace Microsoft.Phone.Controls
 {
     public class TransitionFrame : PhoneApplicationFrame { }
 
-    public class GestureEventArgs : EventArgs
-    {
-        public bool Handled { get; set; }
-        public object OriginalSource { get; internal set; }
-    }
+    public class GestureEventArgs : EventArgs { }
 
     public class GestureListener : DependencyObject
     {
         public event EventHandler<GestureEventArgs> Tap;
-        public event EventHandler<GestureEventArgs> Hold;
 
-        internal void Raise(UIElement sender, bool hold)
+        internal void RaiseTap(UIElement sender)
         {
-            (hold ? Hold : Tap)?.Invoke(sender, new GestureEventArgs { OriginalSource = sender });
+            Tap?.Invoke(sender, new GestureEventArgs());
         }
     }
 
     public static class GestureService
     {
-        public static GestureListener GetGestureListener(DependencyObject obj)
-        {
-            var element = (UIElement)obj;
-            return element.GestureListener ?? (element.GestureListener = new GestureListener());
-        }
-
         public static void SetGestureListener(DependencyObject obj, GestureListener value)
         {
             ((UIElement)obj).GestureListener = value;
@@ -51,7 +40,6 @@ namespace Microsoft.Phone.Controls
         }
 
         public string Title { get; set; }
-        public string Message { get; set; }
         public bool IsFrozen { get; set; }
         public string GroupTag { get; set; }
 
@@ -93,19 +81,14 @@ namespace Microsoft.Phone.Controls
             {
                 if (value == selectedIndex)
                     return;
-                var removed = SelectedItem;
                 selectedIndex = value;
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(
-                    removed == null ? new object[0] : new[] { removed },
-                    SelectedItem == null ? new object[0] : new[] { SelectedItem }));
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(SelectedItem == null ? new object[0] : new[] { SelectedItem }));
             }
         }
     }
 
     public class TimePicker : Control
     {
-        public DateTime? Value { get; set; }
-
         /// <summary>The app's own change to the toolkit: while false a tap on the picker does nothing.</summary>
         public bool ChangePossible { get; set; } = true;
 

@@ -240,8 +240,6 @@ namespace System.Windows.Markup
                     return new Uri(s, UriKind.RelativeOrAbsolute);
                 if (under == typeof(TimeSpan))
                     return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
-                if (under == typeof(Duration))
-                    return new Duration(TimeSpan.Parse(s, CultureInfo.InvariantCulture));
                 if (under == typeof(double) && s == "Auto")
                     return double.NaN;
             }
@@ -292,9 +290,7 @@ namespace System.Windows.Markup
                     case "ElementName": binding.ElementName = value; break;
                     case "Source": binding.Source = Evaluate(ctx, value); break;
                     case "Converter": binding.Converter = (IValueConverter)Evaluate(ctx, value); break;
-                    case "ConverterParameter": binding.ConverterParameter = Evaluate(ctx, value); break;
                     case "StringFormat": binding.StringFormat = value; break;
-                    case "Mode": binding.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), value); break;
                     default: throw new XamlParseException("Unknown binding property " + key + ".");
                 }
             }
@@ -355,17 +351,13 @@ namespace System.Windows.Data
         object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
     }
 
-    public enum BindingMode { OneWay, OneTime, TwoWay }
-
     public class Binding
     {
         public string Path { get; set; }
         public string ElementName { get; set; }
         public object Source { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public string StringFormat { get; set; }
-        public BindingMode Mode { get; set; }
     }
 
     /// <summary>
@@ -436,7 +428,7 @@ namespace System.Windows.Data
                 if (value == null)
                     return;
                 if (binding.Converter != null)
-                    value = binding.Converter.Convert(value, target.GetType().GetProperty(property).PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+                    value = binding.Converter.Convert(value, target.GetType().GetProperty(property).PropertyType, null, CultureInfo.CurrentCulture);
                 if (binding.StringFormat != null)
                     value = string.Format(CultureInfo.CurrentCulture, binding.StringFormat.Contains("{") ? binding.StringFormat : "{0:" + binding.StringFormat + "}", value);
                 Updating = true;

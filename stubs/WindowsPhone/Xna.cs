@@ -167,7 +167,7 @@ namespace Microsoft.Xna.Framework.Media
     /// default ~/Music), named "Artist - Album - Title"; any other file name is the title, with
     /// artist and album "Unknown".
     /// </summary>
-    public sealed class MediaLibrary : IDisposable
+    public sealed class MediaLibrary
     {
         static readonly string[] audio = { ".mp3", ".wma", ".m4a", ".aac", ".wav", ".ogg", ".flac" };
 
@@ -194,8 +194,6 @@ namespace Microsoft.Xna.Framework.Media
         }
 
         public SongCollection Songs { get; }
-
-        public void Dispose() { }
     }
 
     /// <summary>Which song plays: from Play until Stop.</summary>
