@@ -42,10 +42,12 @@ namespace System.Windows
     public class DependencyObject
     {
         readonly Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();
+        /// <summary>The UI thread's dispatcher when this object was made: an object of an ended run posts nowhere.</summary>
+        readonly Dispatcher dispatcher = Dispatcher.Ui;
         /// <summary>Bindings by target property name; a local value set on a dependency property replaces its binding.</summary>
         internal readonly Dictionary<string, Data.BindingExpression> Bindings = new Dictionary<string, Data.BindingExpression>();
 
-        public Dispatcher Dispatcher { get { return Dispatcher.Ui; } }
+        public Dispatcher Dispatcher { get { return dispatcher; } }
 
         public object GetValue(DependencyProperty dp)
         {
@@ -288,6 +290,7 @@ namespace System.Windows.Threading
 
     public class DispatcherTimer
     {
+        readonly Dispatcher dispatcher = Dispatcher.Ui;
         DateTime due;
         public TimeSpan Interval { get; set; }
         public bool IsEnabled { get; private set; }
@@ -297,14 +300,14 @@ namespace System.Windows.Threading
         {
             due = DateTime.Now + Interval;
             IsEnabled = true;
-            if (!Dispatcher.Ui.Timers.Contains(this))
-                Dispatcher.Ui.Timers.Add(this);
+            if (!dispatcher.Timers.Contains(this))
+                dispatcher.Timers.Add(this);
         }
 
         public void Stop()
         {
             IsEnabled = false;
-            Dispatcher.Ui.Timers.Remove(this);
+            dispatcher.Timers.Remove(this);
         }
 
         internal void TickIfDue()

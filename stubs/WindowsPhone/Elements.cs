@@ -4,7 +4,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -131,7 +130,7 @@ namespace System.Windows
     }
 
     /// <summary>Names registered by XAML; a template's scope falls back to the page's.</summary>
-    public class NameScope
+    internal class NameScope
     {
         readonly Dictionary<string, object> names = new Dictionary<string, object>();
         readonly NameScope outer;
