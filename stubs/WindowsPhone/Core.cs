@@ -293,26 +293,23 @@ namespace System.Windows.Threading
         readonly Dispatcher dispatcher = Dispatcher.Ui;
         DateTime due;
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled { get; private set; }
         public event EventHandler Tick;
 
         public void Start()
         {
             due = DateTime.Now + Interval;
-            IsEnabled = true;
             if (!dispatcher.Timers.Contains(this))
                 dispatcher.Timers.Add(this);
         }
 
         public void Stop()
         {
-            IsEnabled = false;
             dispatcher.Timers.Remove(this);
         }
 
         internal void TickIfDue()
         {
-            if (!IsEnabled || DateTime.Now < due)
+            if (DateTime.Now < due)
                 return;
             due = DateTime.Now + Interval;
             Dispatcher.Run(() => Tick?.Invoke(this, EventArgs.Empty));
