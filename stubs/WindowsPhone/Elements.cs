@@ -27,6 +27,12 @@ namespace System.Windows
 
         internal virtual IEnumerable<UIElement> VisualChildren { get { return Enumerable.Empty<UIElement>(); } }
 
+        /// <summary>The visual children of an element with at most one child.</summary>
+        internal static IEnumerable<UIElement> Only(UIElement child)
+        {
+            return child == null ? Enumerable.Empty<UIElement>() : new[] { child };
+        }
+
         public void UpdateLayout() { }
 
         /// <summary>The control's own response to a tap (a picker opening its page).</summary>
@@ -235,7 +241,7 @@ namespace System.Windows.Controls
             get { return child; }
             set { child = Adopt(value); }
         }
-        internal override IEnumerable<UIElement> VisualChildren { get { return child == null ? Enumerable.Empty<UIElement>() : new[] { child }; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { return Only(child); } }
     }
 
     public class TextBlock : FrameworkElement
@@ -257,11 +263,9 @@ namespace System.Windows.Controls
                 Adopt(child);
             if (!(content is UIElement))
                 DataContext = content;
-            else
-                NotifyDataContextChanged();
         }
 
-        internal override IEnumerable<UIElement> VisualChildren { get { return child == null ? Enumerable.Empty<UIElement>() : new[] { child }; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { return Only(child); } }
     }
 
     [ContentProperty("Content")]
@@ -313,7 +317,7 @@ namespace System.Windows.Controls
             get { return content; }
             set { content = Adopt(value); }
         }
-        internal override IEnumerable<UIElement> VisualChildren { get { return content == null ? Enumerable.Empty<UIElement>() : new[] { content }; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { return Only(content); } }
     }
 
     public class ScrollViewer : ContentControl
