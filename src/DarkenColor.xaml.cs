@@ -101,17 +101,16 @@ namespace PhoneApp1
                         byteValues[weightLocation] = 0;
 
                         // Distribute the remaining weight to the others.
-                        // IMPORTANT: If one colour has zero now and else does not and is lesser than the UtilizedRGB, it breaks the logic. 
+                        // Colours already at zero are skipped.
                         for (i = 0; i < byteValues.Length; i++)
                         {
-                            // Any channel that is already zero, or too small to absorb the rest,
-                            // makes the whole result black, so one zero channel is enough to end
-                            // in black.
+                            // A non-zero channel too small to absorb the rest makes the whole
+                            // result black.
                             if (byteValues[i] > 0 && byteValues[i] >= UtilizedRGB)
                             {
                                 byteValues[i] -= (byte)UtilizedRGB;
                             }
-                            else
+                            else if (byteValues[i] > 0)
                             {
                                 ColourReturn = Colors.Black; // Give a black. Dont think an acceptable darkened colour is possible.
                                 return ColourReturn;

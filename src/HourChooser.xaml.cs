@@ -262,8 +262,9 @@ namespace PhoneApp1
                 else
                 {
                     // In bedtime mode, the previous page is dropped from the back stack, so going
-                    // back skips over it.
-                    NavigationService.RemoveBackEntry();
+                    // back skips over it; only on arrival, not on a return to this page.
+                    if (e.NavigationMode == NavigationMode.New)
+                        NavigationService.RemoveBackEntry();
                     typ = GenType.Future;
                 }
             }
@@ -359,21 +360,18 @@ namespace PhoneApp1
                     }
                     catch (InvalidOperationException ex)
                     {
-                        // Only failures whose message contains "BNS" get a dialog and navigate
-                        // away. Any other InvalidOperationException is swallowed, and the flow
-                        // continues.
-                        if (ex.Message.Contains("BNS"))
-                        {
-                            var result = MessageBox.Show(PhoneApp1.AppResources.alarmError, PhoneApp1.AppResources.błąd + "\r\n \r\n" + ex.Message, MessageBoxButton.OK);
+                        // Any refusal, a time already past ("BNS") or another, gets a dialog and
+                        // navigates away; nothing else is set.
+                        var result = MessageBox.Show(PhoneApp1.AppResources.alarmError, PhoneApp1.AppResources.błąd + "\r\n \r\n" + ex.Message, MessageBoxButton.OK);
 
-                            if (result == MessageBoxResult.OK)
-                            {
-                                if (NavigationService.CanGoBack)
-                                    NavigationService.GoBack();
-                                else
-                                    NavigationService.Navigate(new Uri("/MainPage.xaml?start=true", UriKind.Relative));
-                            }
+                        if (result == MessageBoxResult.OK)
+                        {
+                            if (NavigationService.CanGoBack)
+                                NavigationService.GoBack();
+                            else
+                                NavigationService.Navigate(new Uri("/MainPage.xaml?start=true", UriKind.Relative));
                         }
+                        return;
                     }
                    
                   break;
@@ -438,17 +436,14 @@ namespace PhoneApp1
             }
             catch (InvalidOperationException ex)
             {
-                if (ex.Message.Contains("BNS"))
-                {
-                    var result = MessageBox.Show(PhoneApp1.AppResources.alarmError, PhoneApp1.AppResources.błąd + "\r\n \r\n" + ex.Message, MessageBoxButton.OK);
+                var result = MessageBox.Show(PhoneApp1.AppResources.alarmError, PhoneApp1.AppResources.błąd + "\r\n \r\n" + ex.Message, MessageBoxButton.OK);
 
-                    if (result == MessageBoxResult.OK)
-                    {
-                        if (NavigationService.CanGoBack)
-                            NavigationService.GoBack();
-                        else
-                            NavigationService.Navigate(new Uri("/MainPage.xaml?start=true", UriKind.Relative));
-                    }
+                if (result == MessageBoxResult.OK)
+                {
+                    if (NavigationService.CanGoBack)
+                        NavigationService.GoBack();
+                    else
+                        NavigationService.Navigate(new Uri("/MainPage.xaml?start=true", UriKind.Relative));
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace PhoneApp1
 
             // Alarms found in the scheduler mean system alarms were used; this branch only cancels
             // those for the tile t1 type.
-            if(this.alarms.Count > 0 && SettingsWrapper.AlarmType.Type == GenType.Now)
+            if(this.alarms.Count > 0 && SettingsWrapper.AlarmType != null && SettingsWrapper.AlarmType.Type == GenType.Now)
             {
                 VibrateController vibrate = VibrateController.Default;
                 vibrate.Start(TimeSpan.FromMilliseconds(200));
@@ -79,6 +79,7 @@ namespace PhoneApp1
                 if (this.tim != null)
                 {
                     tim.Dispose();
+                    tim = null;
                 }
                 this.hideworkLock.Begin();
                 this.imagerurnOut.Begin();
@@ -281,7 +282,9 @@ namespace PhoneApp1
                     TimerCallback tcb = CheckTime;
                     // Create Timer
                     // dueTime -  to start firt time, period to check time to fire.
-                    tim = new Timer(tcb, null, 60 * 60 * 1000, 240 * 1000);
+                    // A timer still running from an earlier visit keeps checking: no second one.
+                    if (tim == null)
+                        tim = new Timer(tcb, null, 60 * 60 * 1000, 240 * 1000);
 
                     this.backroungWorker1 = new BackgroundWorker();
                     this.backroungWorker1.DoWork += backroungWorker1_DoWork;
@@ -354,7 +357,8 @@ namespace PhoneApp1
         {
             // True when the current time is less than 5 minutes before or after the stored time;
             // CheckTime runs on a timer thread, not the UI thread.
-            if (DateTime.Now - SettingsWrapper.AlarmType.Time > -tSpan && DateTime.Now - SettingsWrapper.AlarmType.Time < tSpan)
+            // Without a stored type (already rung or cancelled) it does nothing.
+            if (SettingsWrapper.AlarmType != null && DateTime.Now - SettingsWrapper.AlarmType.Time > -tSpan && DateTime.Now - SettingsWrapper.AlarmType.Time < tSpan)
             {
                 var medLib = new MediaLibrary();
 
@@ -362,9 +366,10 @@ namespace PhoneApp1
 
                 // Looks for the saved song by album, title and artist; if nothing matches, the
                 // first song in the library is played instead.
+                // With an empty library only the vibration is left.
                 var songs = medLib.Songs.Where(c => c.Album.Name == so.Album && c.Name == so.Name && so.Artist == c.Artist.Name).ToList();
 
-                if (songs.Count() == 0)
+                if (songs.Count() == 0 && medLib.Songs.Count > 0)
                 {
                     songs = new List<Song>() { medLib.Songs[0] };
                 }
@@ -372,13 +377,15 @@ namespace PhoneApp1
                 this.Dispatcher.BeginInvoke(delegate()
                 {
                     MediaPlayer.Volume = 1.0f;
-                    MediaPlayer.Play(songs.First());
+                    if (songs.Count > 0)
+                        MediaPlayer.Play(songs.First());
 
                     // The timer is disposed on the UI thread after playing, so no later tick plays
                     // the song a second time.
                     if (this.tim != null)
                     {
                         tim.Dispose();
+                        tim = null;
                     }
 
                     this.hideworkLock.Begin();
@@ -430,7 +437,7 @@ namespace PhoneApp1
         {
 
             // Same cancel logic as t1_Hold_1, but for the Future type shown on tile t2.
-            if (this.alarms.Count > 0 && SettingsWrapper.AlarmType.Type == GenType.Future)
+            if (this.alarms.Count > 0 && SettingsWrapper.AlarmType != null && SettingsWrapper.AlarmType.Type == GenType.Future)
             {
                 VibrateController vibrate = VibrateController.Default;
                 vibrate.Start(TimeSpan.FromMilliseconds(200));
@@ -454,6 +461,7 @@ namespace PhoneApp1
                     if (this.tim != null)
                     {
                         tim.Dispose();
+                        tim = null;
                     }
 
                     VibrateController vibrate = VibrateController.Default;

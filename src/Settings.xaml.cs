@@ -197,7 +197,9 @@ namespace PhoneApp1
             {
                 if (MediaPlayer.State == MediaState.Stopped || MediaPlayer.State == MediaState.Paused)
                 {
-                    MediaPlayer.Play(XnaSong);
+                    // With no song found in the library there is nothing to play.
+                    if (XnaSong != null)
+                        MediaPlayer.Play(XnaSong);
                     // XNA audio in a Silverlight app only acts once FrameworkDispatcher.Update is
                     // pumped, so it follows every play and stop.
                     FrameworkDispatcher.Update();
@@ -221,6 +223,8 @@ namespace PhoneApp1
                 }
                 using (Stream stream = TitleContainer.OpenStream(file))
                 {
+                    if (sEffect != null)
+                        sEffect.Dispose();
                     sEffect = SoundEffect.FromStream(stream);
                     // Each start replaces the previous effect and instance with new ones built
                     // from the file.

@@ -119,6 +119,8 @@ namespace PhoneApp1
             {
                 using(Stream sEffectResource = TitleContainer.OpenStream(soundName))
                 {
+                    if (sEffect != null)
+                        sEffect.Dispose();
                     sEffect = SoundEffect.FromStream(sEffectResource);
                     sEffectInstance = sEffect.CreateInstance();
                     sEffectInstance.Play();
@@ -132,6 +134,8 @@ namespace PhoneApp1
                 }
                 using (Stream sEffectResource = TitleContainer.OpenStream(soundName))
                 {
+                    if (sEffect != null)
+                        sEffect.Dispose();
                     sEffect = SoundEffect.FromStream(sEffectResource);
                     sEffectInstance = sEffect.CreateInstance();
                     sEffectInstance.Play();
@@ -357,7 +361,9 @@ namespace PhoneApp1
 
             sortBcgw.RunWorkerCompleted += (s, args) =>
             {
-                sounds.ItemsSource = Songs;
+                // The header may have switched to the built-in sounds while sorting.
+                if (songDisp)
+                    sounds.ItemsSource = Songs;
                 pBar.Visibility = Visibility.Collapsed;
             };
 
@@ -379,7 +385,9 @@ namespace PhoneApp1
 
             sortBcgw.RunWorkerCompleted += (s, args) =>
             {
-                sounds.ItemsSource = Songs;
+                // The header may have switched to the built-in sounds while sorting.
+                if (songDisp)
+                    sounds.ItemsSource = Songs;
                 pBar.Visibility = Visibility.Collapsed;
             };
 
@@ -400,7 +408,9 @@ namespace PhoneApp1
 
             sortBcgw.RunWorkerCompleted += (s, args) =>
             {
-                sounds.ItemsSource = Songs;
+                // The header may have switched to the built-in sounds while sorting.
+                if (songDisp)
+                    sounds.ItemsSource = Songs;
                 pBar.Visibility = Visibility.Collapsed;
             };
 

@@ -182,14 +182,24 @@ namespace PhoneStandIn
             });
         }
 
+        /// <summary>To the background: the page is left, then Deactivated.</summary>
         public void Deactivate()
         {
-            Do(() => PhoneApplicationService.Current.RaiseDeactivated());
+            Do(() =>
+            {
+                PhoneApplicationFrame.Instance.Leave();
+                PhoneApplicationService.Current.RaiseDeactivated();
+            });
         }
 
+        /// <summary>Back from the background: Activated, then the page is navigated back to.</summary>
         public void Activate()
         {
-            Do(() => PhoneApplicationService.Current.RaiseActivated());
+            Do(() =>
+            {
+                PhoneApplicationService.Current.RaiseActivated();
+                PhoneApplicationFrame.Instance.Return();
+            });
         }
 
         /// <summary>The lock screen obscures the app.</summary>

@@ -193,6 +193,20 @@ namespace Microsoft.Phone.Controls
             return true;
         }
 
+        /// <summary>The app goes to the background: its page is left for outside the app.</summary>
+        internal void Leave()
+        {
+            (Content as PhoneApplicationPage)?.NavigatedFrom(new NavigationEventArgs(new Uri("app://external/"), null, NavigationMode.New));
+        }
+
+        /// <summary>The app comes back: its page is navigated back to.</summary>
+        internal void Return()
+        {
+            var args = new NavigationEventArgs(current, Content, NavigationMode.Back);
+            Navigated?.Invoke(this, args);
+            (Content as PhoneApplicationPage)?.NavigatedTo(args);
+        }
+
         internal void RaiseObscured()
         {
             Obscured?.Invoke(this, new ObscuredEventArgs());

@@ -36,7 +36,7 @@ namespace Microsoft.Xna.Framework.Audio
 {
     public enum SoundState { Playing, Paused, Stopped }
 
-    public sealed class SoundEffect
+    public sealed class SoundEffect : IDisposable
     {
         public string Name { get; set; }
         public TimeSpan Duration { get; private set; }
@@ -81,6 +81,9 @@ namespace Microsoft.Xna.Framework.Audio
         {
             return new SoundEffectInstance(this);
         }
+
+        /// <summary>The samples are never read into memory here, so there is nothing to release.</summary>
+        public void Dispose() { }
     }
 
     /// <summary>Playing from Play until the sound's length has passed or Stop.</summary>

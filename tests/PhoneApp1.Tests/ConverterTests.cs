@@ -76,8 +76,8 @@ namespace PhoneApp1.Tests
             Assert.Equal(Color.FromArgb(255, 210, 210, 210), DarkenColor.Darken(Color.FromArgb(100, 255, 255, 255)));
             // 30 falls 15 short: half of it, 7, comes off the other channels.
             Assert.Equal(Color.FromArgb(255, 148, 48, 0), DarkenColor.Darken(Color.FromArgb(255, 200, 100, 30)));
-            // The smallest channel left (5) is under half the shortfall: black.
-            Assert.Equal(Colors.Black, DarkenColor.Darken(Color.FromArgb(255, 255, 50, 0)));
+            // The smallest channel left (5) is under half the shortfall: it goes to 0 and the rest, 40, comes off the others.
+            Assert.Equal(Color.FromArgb(255, 170, 0, 0), DarkenColor.Darken(Color.FromArgb(255, 255, 50, 0)));
             // A shortfall as large as what is left: black.
             Assert.Equal(Colors.Black, DarkenColor.Darken(Color.FromArgb(255, 50, 0, 0)));
         }

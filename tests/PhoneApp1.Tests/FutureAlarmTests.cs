@@ -82,7 +82,11 @@ namespace PhoneApp1.Tests
             var wake = WakeIn(15 + 180 + 30);
             Assert.Equal(new[] { wake.AddMinutes(-195), wake.AddMinutes(-105) }, PickWakeUp(phone, wake, 2));
 
+            // Back from the background, the list still goes back to MainPage.
+            phone.Deactivate();
+            phone.Activate();
             phone.Back();
+            Assert.IsType<MainPage>(phone.Page);
             PickWakeUp(phone, WakeIn(60), 0);
             Assert.Contains("TextBlock ok", phone.Screen());
             phone.Tap("ok");
@@ -97,6 +101,22 @@ namespace PhoneApp1.Tests
             var bedtimes = PickWakeUp(phone, wake, 7);
             Assert.Equal(wake.AddDays(1), SelectionResult.DTime);
             Assert.Equal(wake.AddDays(1).AddMinutes(-15 - 90), bedtimes[6]);
+        }
+
+        [Fact]
+        public void AnyRefusalOfTheAlarmShowsTheErrorOnceAndSetsNoReminder()
+        {
+            var phone = Start.MainPage();
+            for (int i = 0; i < 1000; i++)
+                ScheduledActionService.Add(new Alarm("PhoneApp1" + i) { BeginTime = DateTime.Now.AddDays(2) });
+            SettingsWrapper.NotifyVis = NotifyVisible.Yes;
+            PickWakeUp(phone, WakeIn(12 * 60), 7);
+
+            phone.Tap("itemGrid", 0);
+            Assert.IsType<MainPage>(phone.Page);
+            Assert.StartsWith("message box: " + AppResources.alarmError, Assert.Single(phone.Events, e => e.StartsWith("message box")));
+            Assert.Empty(phone.Alarms.OfType<Reminder>());
+            Assert.Null(SettingsWrapper.AlarmType);
         }
 
         [Fact]

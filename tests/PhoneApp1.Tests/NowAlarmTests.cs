@@ -76,6 +76,22 @@ namespace PhoneApp1.Tests
         }
 
         [Fact]
+        public void HoldsIgnoreAnAlarmLeftWithoutAStoredTime()
+        {
+            var phone = Start.MainPage();
+            OpenList(phone, 7);
+            phone.Tap("itemGrid", 0);
+            SettingsWrapper.RunType = RunningType.Online;
+            phone.Back();
+            Assert.Null(SettingsWrapper.AlarmType);
+
+            Start.MainPage(phone);
+            phone.Hold("t1");
+            phone.Hold("picker");
+            Assert.Single(phone.Alarms);
+        }
+
+        [Fact]
         public void AnAlarmWhoseTimeHasPassedIsDroppedWhenMainPageShows()
         {
             var phone = Start.MainPage();

@@ -95,6 +95,35 @@ namespace PhoneApp1.Tests
             SettingsWrapper.AlarmType = new SetAlarmType { Type = GenType.Now, Time = DateTime.Now };
             CheckTime(phone);
             Assert.Equal("Mike", phone.SongPlaying);
+
+            // With an empty library the phone only vibrates.
+            foreach (var file in System.IO.Directory.GetFiles(Environment.GetEnvironmentVariable("PHONEAPP1_MUSIC")))
+                System.IO.File.Delete(file);
+            MediaPlayer.Stop();
+            phone.Events.Clear();
+            SettingsWrapper.AlarmType = new SetAlarmType { Type = GenType.Now, Time = DateTime.Now };
+            CheckTime(phone);
+            Assert.Equal((null, "vibrate 500 ms"), (phone.SongPlaying, phone.Events.Single()));
+            Assert.Null(SettingsWrapper.AlarmType);
+        }
+
+        [Fact]
+        public void ReturningToMainPageKeepsOneTimerAndATickAfterTheTimeIsClearedDoesNothing()
+        {
+            var phone = OnlineMainPage();
+            SettingsWrapper.AlarmType = new SetAlarmType { Type = GenType.Now, Time = DateTime.Now.AddHours(2) };
+            PhoneApplicationService.Current.ApplicationIdleDetectionMode = IdleDetectionMode.Disabled;
+            var timer = typeof(MainPage).GetField("tim", BindingFlags.NonPublic | BindingFlags.Instance);
+            phone.Tap("t3");
+            phone.Back();
+            var first = timer.GetValue(phone.Page);
+            phone.Tap("t3");
+            phone.Back();
+            Assert.Same(first, timer.GetValue(phone.Page));
+
+            SettingsWrapper.AlarmType = null;
+            CheckTime(phone);
+            Assert.Null(phone.SongPlaying);
         }
 
         [Fact]

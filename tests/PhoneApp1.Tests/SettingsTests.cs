@@ -71,6 +71,8 @@ namespace PhoneApp1.Tests
             Assert.Equal(Visibility.Visible, popUp.Visibility);
             phone.Tap("yes");
             Assert.Equal(Visibility.Collapsed, popUp.Visibility);
+            phone.Tap("playButton");
+            Assert.Null(phone.SongPlaying);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Shell;
@@ -72,6 +73,22 @@ namespace PhoneApp1.Tests
             Assert.Equal(("Mike", "Alpha", "Zulu"), (SettingsWrapper.SongChosen.Name, SettingsWrapper.SongChosen.Artist, SettingsWrapper.SongChosen.Album));
             Assert.Equal(RunningType.Online, SettingsWrapper.RunType);
             Assert.Equal("Mike", phone.Find<TextBlock>("sound").Text);
+        }
+
+        [Fact]
+        public void TheHeaderTappedWhileSortingKeepsTheBuiltInSounds()
+        {
+            var phone = Start.MainPage("Alpha - Zulu - Mike.mp3");
+            phone.Tap("t3");
+            phone.Tap("sound");
+            phone.Tap("tBlock");
+            var touch = typeof(UIElement).GetMethod("Touch", BindingFlags.NonPublic | BindingFlags.Instance);
+            phone.Do(() =>
+            {
+                touch.Invoke(phone.Find<TextBlock>("album"), new object[] { false });
+                touch.Invoke(phone.Find<TextBlock>("tBlock"), new object[] { false });
+            });
+            Assert.Equal(new[] { "beep", "beep1", "beep2", "beep3" }, Rows(phone));
         }
 
         [Fact]
