@@ -426,7 +426,8 @@ namespace PhoneApp1
         {
             try
             {
-                    Reminder reminder = new Reminder(appName + DateTime.Now.Millisecond);
+                    // Named apart from the alarm, which may be set in the same millisecond.
+                    Reminder reminder = new Reminder(appName + "Reminder" + DateTime.Now.Millisecond);
                     reminder.Title = PhoneApp1.AppResources.notyfikacja;
                     // The reminder fires at the tapped bedtime stored in dTime.
                     reminder.BeginTime = dTime;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using PhoneStandIn;
 using Xunit;
 
@@ -25,6 +26,9 @@ namespace PhoneApp1.Tests
             foreach (var song in songs)
                 File.WriteAllText(Path.Combine(music, song), "");
             Environment.SetEnvironmentVariable("PHONEAPP1_MUSIC", music);
+            // The app's workers sleep on pool threads, some past their test's end: enough threads
+            // that a new worker starts at once.
+            ThreadPool.SetMinThreads(32, 32);
             return new Phone(typeof(App).Assembly);
         }
 
