@@ -116,7 +116,7 @@ namespace PhoneApp1.Tests
             var timer = typeof(MainPage).GetField("tim", BindingFlags.NonPublic | BindingFlags.Instance);
             phone.Tap("t3");
             phone.Back();
-            var first = timer.GetValue(phone.Page);
+            var first = Assert.IsType<System.Threading.Timer>(timer.GetValue(phone.Page));
             phone.Tap("t3");
             phone.Back();
             Assert.Same(first, timer.GetValue(phone.Page));
